@@ -116,12 +116,12 @@ namespace AutoManager_core
                     quotes + Config.Language.Translate("状态") + trennzeichenplus +
                     Config.Language.Translate("日期") + trennzeichenplus +
                     Config.Language.Translate("里程表") + "1" + trennzeichenplus +
-                    Config.Language.Translate("里程表") + "1" + trennzeichenplus +
+                    Config.Language.Translate("里程表") + "2" + trennzeichenplus +
                     Config.Language.Translate("目的") + trennzeichenplus +
                     Config.Language.Translate("开始") + trennzeichenplus +
                     Config.Language.Translate("目的地") + trennzeichenplus +
-                    Config.Language.Translate("距离") + trennzeichenplus +
-                    Config.Language.Translate("时段") + trennzeichen +
+                    Config.Language.Translate("时段") + trennzeichenplus +
+                    Config.Language.Translate("距离") + trennzeichen +
                     quotes
                     );
 
@@ -899,7 +899,12 @@ namespace AutoManager_core
                 costs.Add(cost);
             }
             else
+            {
+                for (int i = cost.ID; i < costs.Count; i++)
+                    if (costs[i].MasterID >= cost.ID)
+                        costs[i].MasterID++;
                 costs.Insert(cost.ID, cost);
+            }
 
             if (cost.MasterID == -1)
             {
@@ -1272,6 +1277,7 @@ namespace AutoManager_core
             for (int i = 0; i < Cost_Count; i++)
             {
                 Cost result = GetCost(i);
+                result.ID = i;
                 if (result.IsDateCost && result.Category.CompareTo(categoryFilter) == 0 && FilterUsageCheck(result.DateTime))
                     temp.Add(result);
             }
@@ -1299,6 +1305,8 @@ namespace AutoManager_core
 
         public void ReplaceCost(string oldname, string newname)
         {
+            if (oldname.CompareTo(newname.Trim()) == 0)
+                return;
             // Alle Kosteneintraege holen
             for (int i = 0; i < costs.Count; i++)
             {
@@ -1307,6 +1315,8 @@ namespace AutoManager_core
                 {
                     c.Category = newname.Trim();
                     ReplaceCost(c, i);
+                    // entries move while they are replaced: walk again from the start
+                    i = -1;
                 }
             }
         }
@@ -1482,7 +1492,12 @@ namespace AutoManager_core
                 appointments.Add(appo);
             }
             else
+            {
+                for (int i = appo.ID; i < appointments.Count; i++)
+                    if (appointments[i].MasterID >= appo.ID)
+                        appointments[i].MasterID++;
                 appointments.Insert(appo.ID, appo);
+            }
 
             if (appo.MasterID == -1)
             {
@@ -1637,6 +1652,8 @@ namespace AutoManager_core
 
         public void ReplaceAppointmentCategory(string oldname, string newname)
         {
+            if (oldname.CompareTo(newname.Trim()) == 0)
+                return;
             // Alle Termine holen
             for (int i = 0; i < appointments.Count; i++)
             {
@@ -1645,6 +1662,8 @@ namespace AutoManager_core
                 {
                     c.Category = newname.Trim();
                     ReplaceAppointment(c, i, true);
+                    // entries move while they are replaced: walk again from the start
+                    i = -1;
                 }
             }
         }

@@ -55,12 +55,14 @@ namespace AutoManager_core
                     if (parts[0].Trim('\'').CompareTo("MASPware BenzinVerbrauch") != 0)
                     {
                         sr.Close();
+                        loading = false;
                         return false;
                     }
                 }
                 else
                 {
                     sr.Close();
+                    loading = false;
                     return false;
                 }
                 String name;

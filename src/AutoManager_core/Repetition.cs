@@ -1,5 +1,4 @@
 using System;
-using DorsaVia;
 
 namespace AutoManager_core
 {
