@@ -149,9 +149,9 @@ namespace AutoManager_core.Tests
             string other = Path.Combine(folder, "other.txt");
             File.WriteAllText(other, "'MASPware AutoManager Database'\n");
             Assert.False(Data.ImportBenzinVerbrauchDB(other));
+            Assert.False(Data.IsLoading);
             File.WriteAllText(other, "");
             Assert.False(Data.ImportBenzinVerbrauchDB(other));
-
             Assert.False(Data.IsLoading);
             Assert.Equal(1, Data.CarCount);
             golf.AddFillup(Session.Fill(new DateTime(2025, 1, 1), 40, 10000, 60));
