@@ -2329,7 +2329,7 @@ namespace AutoManager_core
 
         public Money OverallCosts()
         {
-            return new Money(Math.Abs(this.FillUp_Costs.Value + Cost_Saldo.Value), Config.StandardCurrency);
+            return new Money(Math.Abs(this.FillUp_Costs.Value - Cost_Saldo.Value), Config.StandardCurrency);
         }
 
         public double CostPerRoute

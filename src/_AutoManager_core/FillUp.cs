@@ -316,12 +316,12 @@ namespace AutoManager_core
                 case VolumeUnits.Litre:
                     this.value = this.value/3.785411784;
                     if (this.mode == MoneyModes.PerUnit)
-                        this.money.Value = (this.money.Value / 3.785411784);
+                        this.money.Value = (this.money.Value * 3.785411784);
                     break;
                 case VolumeUnits.ImperialGallon:
                     this.value = this.value*4.54609 / 3.785411784;
                     if (this.mode == MoneyModes.PerUnit)
-                        this.money.Value = (this.money.Value/0.833);
+                        this.money.Value = (this.money.Value*0.833);
                     break;
             }
 
@@ -341,13 +341,13 @@ namespace AutoManager_core
                 case VolumeUnits.Litre:
                     this.value /= 4.54609;
                     if (this.mode == MoneyModes.PerUnit)
-                        this.money.Value = (this.money.Value / 4.54609);
+                        this.money.Value = (this.money.Value * 4.54609);
                     break;
                 case VolumeUnits.USGallon:
                     this.value = this.value * 3.785411784 /4.54609;
                     if (this.mode == MoneyModes.PerUnit)
                         
-                        this.money.Value = (this.money.Value / 1.201);
+                        this.money.Value = (this.money.Value * 1.201);
                     break;
             }
 
@@ -367,12 +367,12 @@ namespace AutoManager_core
                 case VolumeUnits.ImperialGallon:
                     this.value = this.value *4.54609;
                     if (this.mode == MoneyModes.PerUnit)
-                        this.money.Value = (money.Value / 0.21997);
+                        this.money.Value = (money.Value * 0.21997);
                     break;
                 case VolumeUnits.USGallon:
                     this.value = this.value * 3.785411784;
                     if (this.mode == MoneyModes.PerUnit)
-                        this.money.Value = (money.Value / 0.2641720523);  
+                        this.money.Value = (money.Value * 0.2641720523);  
                     break;
             }
 

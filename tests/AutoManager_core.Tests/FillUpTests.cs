@@ -72,6 +72,28 @@ namespace AutoManager_core.Tests
         }
 
         [Fact]
+        public void PerUnitFillUpKeepsItsOverallCostsInEveryVolumeConversion()
+        {
+            Session.Start();
+            FillUp fill = new FillUp(new DateTime(2025, 1, 1), 10, 10000, FillUp.VolumeUnits.USGallon, Session.Money(40), FillUp.MoneyModes.Overall, "", true);
+            fill.Mode = FillUp.MoneyModes.PerUnit;
+            Assert.Equal(40 / 37.85411784, fill.ToLitre().CostsPerUnit.Value, 6);
+            foreach (Func<FillUp> convert in new Func<FillUp>[] { fill.ToImperialGallon, fill.ToUSGallon, fill.ToImperialGallon, fill.ToLitre, fill.ToUSGallon })
+                Assert.Equal(40, convert().OverallCosts.Value, 1);
+        }
+
+        [Fact]
+        public void OverallCostsAreTheFillUpsPlusTheExpenses()
+        {
+            Session.Start();
+            Car car = Session.AddCar("Golf");
+            car.AddFillup(Session.Fill(new DateTime(2025, 1, 10), 40, 10000, 60));
+            car.AddFillup(Session.Fill(new DateTime(2025, 2, 10), 42, 10600, 64));
+            car.AddCost(Session.Cost(new DateTime(2025, 1, 20), -200, "Repair"));
+            Assert.Equal(264, car.OverallCosts().Value, 6);
+        }
+
+        [Fact]
         public void StatisticsOfTheFillUpsAndCosts()
         {
             Session.Start();
