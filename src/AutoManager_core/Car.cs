@@ -412,8 +412,6 @@ namespace AutoManager_core
                 double sum = 0;
                 FillUp f;
                 int lastfullfillup = -1;
-                if (fillups[0].FullRefill)
-                    lastfullfillup = 0;
                 for (int i = 0; i < fillups.Count; i++)
                 {
                     f = fillups[i];
@@ -447,7 +445,8 @@ namespace AutoManager_core
                     int i = fillups.Count - 1;
                     while (i >= 0 && fillups[i].DateTime.Year == DateTime.Today.Year)
                     {
-                        yearmilages += fillups[i].Length;
+                        if (fillups[i].Length > 0)
+                            yearmilages += fillups[i].Length;
                         i--;
                     }
                     i++;
@@ -936,7 +935,7 @@ namespace AutoManager_core
                                 Cost newone = cost.Clone();
                                 newone.MasterID = cost.ID;
                                 year++;
-                                newdate = new DateTime(year, newone.DateTime.Month, newone.DateTime.Day);
+                                newdate = new DateTime(year, newone.DateTime.Month, Math.Min(newone.DateTime.Day, DateTime.DaysInMonth(year, newone.DateTime.Month)));
                                 if (cost.Repetition.IsDateTimeEnded && newdate > cost.Repetition.DateTimeMaximum)
                                     break;
                                 newone.DateTime = newdate;
@@ -1531,7 +1530,7 @@ namespace AutoManager_core
                                 newone.MasterID = appo.ID;
 
                                 year++;
-                                newdate = new DateTime(year, newone.DateTime.Month, newone.DateTime.Day);
+                                newdate = new DateTime(year, newone.DateTime.Month, Math.Min(newone.DateTime.Day, DateTime.DaysInMonth(year, newone.DateTime.Month)));
                                 if (appo.Repetition.IsDateTimeEnded && newdate > appo.Repetition.DateTimeMaximum)
                                     break;
                                 newone.DateTime = newdate;

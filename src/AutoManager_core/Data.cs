@@ -41,9 +41,11 @@ namespace AutoManager_core
                 currencys = new List<Currency>();
             if (categorys == null)
                 categorys = new List<Category>();
+            Boolean returnval = true;
+            StreamReader sr = null;
             try
             {
-                StreamReader sr = new StreamReader(filename);
+                sr = new StreamReader(filename);
                 String trenner = ";";
                 String[] parts = null;
                 String line;
@@ -138,8 +140,8 @@ namespace AutoManager_core
                             amount = Core.PrepareDoubleFromLoad(parts[4].Trim('\''));
                             costtype = Core.PrepareStringFromLoad(parts[5].Trim('\''));
                             description = Core.PrepareStringFromLoad(parts[6].Trim('\''));
-                            cost = new Cost(new Money(amount * -1, Config.StandardCurrency), dt, costtype, "", description);
-                            AddCategory(new Category(description, Category.CategoryTypes.Costs, 0, true));
+                            cost = new Cost(new Money(amount * -1, Config.StandardCurrency), dt, description, "", costtype);
+                            AddCategory(new Category(costtype, Category.CategoryTypes.Costs, 0, true));
                             c = GetCar(name);
                             if (c != null)
                             {
@@ -176,8 +178,9 @@ namespace AutoManager_core
             }
             catch (Exception ex)
             {
-                loading = false;
-                return false;
+                if (sr != null)
+                    sr.Close();
+                returnval = false;
             }
             loading = false;
             for (int i = 0; i < cars.Count; i++)
@@ -186,7 +189,7 @@ namespace AutoManager_core
                 cars[i].Appointment_RecalculateMasters();
                 cars[i].Cost_RecalculateMasters();
             }
-            return true;
+            return returnval;
         }
 
         /// <summary>
@@ -226,6 +229,7 @@ namespace AutoManager_core
         public static Boolean LoadDatabase(string filename, Boolean import)
         {
             Boolean returnval = false;
+            Boolean lineerror = false;
             if (cars == null)
                 cars = new List<Car>();
             if (currencys == null)
@@ -317,13 +321,14 @@ namespace AutoManager_core
                         }
                         catch (Exception)
                         {
+                            lineerror = true;
                         }
                     } while ((line = streamreader.ReadLine()) != null);
 
                     streamreader.Close();
 
                 }
-                returnval = true;
+                returnval = !lineerror;
             }
             catch (Exception ex)
             {
@@ -372,9 +377,10 @@ namespace AutoManager_core
         /// <param name="filename">Kompletter Dateipfad inkl. Dateiname, wohin die Datenbank gespeichert werden soll.</param>
         public static Boolean SaveDatabase(String filename)
         {
+            StreamWriter sw = null;
             try
             {
-                StreamWriter sw = new StreamWriter(filename, false);
+                sw = new StreamWriter(filename, false);
                 String head = "'MASPware AutoManager Database'";
                 sw.WriteLine(head);
                 for (int i = 0; i < currencys.Count; i++)
@@ -395,85 +401,93 @@ namespace AutoManager_core
                     Filter.FilterTypes filtype = car.Filter.Type;
                     car.Filter.Type = Filter.FilterTypes.None;
 
-                    for (int j = 0; j < car.Category_Count; j++)
+                    try
                     {
-                        sw.WriteLine(car.GetCategory(j).ToStringDB());
-                    }
-                    for (int j = 0; j < car.FillUp_CountUF; j++)
-                    {
-                        sw.WriteLine(car.GetFillupUnfiltered(j).ToStringDB());
-                    }
-                    for (int j = 0; j < car.Cost_Count; j++)
-                    {
-                        if (car.GetCost(j).MasterID == -1)
+                        for (int j = 0; j < car.Category_Count; j++)
                         {
-                            sw.WriteLine(car.GetCost(j).ToStringDB());
-                            if (!car.GetCost(j).Repetition.Mode.Equals(Repetition.RepetitionModes.Once))
+                            sw.WriteLine(car.GetCategory(j).ToStringDB());
+                        }
+                        for (int j = 0; j < car.FillUp_CountUF; j++)
+                        {
+                            sw.WriteLine(car.GetFillupUnfiltered(j).ToStringDB());
+                        }
+                        for (int j = 0; j < car.Cost_Count; j++)
+                        {
+                            if (car.GetCost(j).MasterID == -1)
                             {
-                                sw.WriteLine(car.GetCost(j).Repetition.ToStringDB());
-                            }
-
-                            if (car.GetCost(j).SkippersDT.Count > 0)
-                            {
-                                for (int h = 0; h < car.GetCost(j).SkippersDT.Count; h++)
+                                sw.WriteLine(car.GetCost(j).ToStringDB());
+                                if (!car.GetCost(j).Repetition.Mode.Equals(Repetition.RepetitionModes.Once))
                                 {
-                                    sw.WriteLine("'SKIPPERDT';'" + Core.PrepareForSave(car.GetCost(j).SkippersDT[h]) + "'");
+                                    sw.WriteLine(car.GetCost(j).Repetition.ToStringDB());
                                 }
-                            }
-                            if (car.GetCost(j).SkippersOD.Count > 0)
-                            {
-                                for (int h = 0; h < car.GetCost(j).SkippersOD.Count; h++)
+
+                                if (car.GetCost(j).SkippersDT.Count > 0)
                                 {
-                                    sw.WriteLine("'SKIPPEROD';'" + Core.PrepareForSave(car.GetCost(j).SkippersOD[h]) + "'");
+                                    for (int h = 0; h < car.GetCost(j).SkippersDT.Count; h++)
+                                    {
+                                        sw.WriteLine("'SKIPPERDT';'" + Core.PrepareForSave(car.GetCost(j).SkippersDT[h]) + "'");
+                                    }
+                                }
+                                if (car.GetCost(j).SkippersOD.Count > 0)
+                                {
+                                    for (int h = 0; h < car.GetCost(j).SkippersOD.Count; h++)
+                                    {
+                                        sw.WriteLine("'SKIPPEROD';'" + Core.PrepareForSave(car.GetCost(j).SkippersOD[h]) + "'");
+                                    }
                                 }
                             }
                         }
-                    }
-                    for (int j = 0; j < car.Appointment_CountUF; j++)
-                    {
-                        if (car.GetAppointment(j, true).MasterID == -1)
+                        for (int j = 0; j < car.Appointment_CountUF; j++)
                         {
-                            sw.WriteLine(car.GetAppointment(j, true).ToStringDB());
-                            if (!car.GetAppointment(j, true).Repetition.Mode.Equals(Repetition.RepetitionModes.Once))
+                            if (car.GetAppointment(j, true).MasterID == -1)
                             {
-                                sw.WriteLine(car.GetAppointment(j, true).Repetition.ToStringDB());
-                            }
-
-                            if (car.GetAppointment(j, true).SkippersDT.Count > 0)
-                            {
-                                for (int h = 0; h < car.GetAppointment(j, true).SkippersDT.Count; h++)
+                                sw.WriteLine(car.GetAppointment(j, true).ToStringDB());
+                                if (!car.GetAppointment(j, true).Repetition.Mode.Equals(Repetition.RepetitionModes.Once))
                                 {
-                                    sw.WriteLine("'SKIPPERDT';'" + Core.PrepareForSave(car.GetAppointment(j, true).SkippersDT[h]) + "'");
+                                    sw.WriteLine(car.GetAppointment(j, true).Repetition.ToStringDB());
                                 }
-                            }
-                            if (car.GetAppointment(j, true).SkippersOD.Count > 0)
-                            {
-                                for (int h = 0; h < car.GetAppointment(j, true).SkippersOD.Count; h++)
+
+                                if (car.GetAppointment(j, true).SkippersDT.Count > 0)
                                 {
-                                    sw.WriteLine("'SKIPPEROD';'" + Core.PrepareForSave(car.GetAppointment(j, true).SkippersOD[h]) + "'");
+                                    for (int h = 0; h < car.GetAppointment(j, true).SkippersDT.Count; h++)
+                                    {
+                                        sw.WriteLine("'SKIPPERDT';'" + Core.PrepareForSave(car.GetAppointment(j, true).SkippersDT[h]) + "'");
+                                    }
+                                }
+                                if (car.GetAppointment(j, true).SkippersOD.Count > 0)
+                                {
+                                    for (int h = 0; h < car.GetAppointment(j, true).SkippersOD.Count; h++)
+                                    {
+                                        sw.WriteLine("'SKIPPEROD';'" + Core.PrepareForSave(car.GetAppointment(j, true).SkippersOD[h]) + "'");
+                                    }
                                 }
                             }
                         }
+                        for (int j = 0; j < car.LogBook.Count; j++)
+                        {
+                            sw.WriteLine(car.LogBook.Entries[j].ToStringDB());
+                        }
+                        for (int j = 0; j < car.LogBook.CountTemplates; j++)
+                        {
+                            sw.WriteLine(car.LogBook.Templates[j].ToStringDB());
+                        }
+                        for (int j = 0; j < car.CheckListItem_Count; j++)
+                        {
+                            sw.WriteLine(car.GetCheckListItem(j).ToStringDB());
+                        }
                     }
-                    for (int j = 0; j < car.LogBook.Count; j++)
+                    finally
                     {
-                        sw.WriteLine(car.LogBook.Entries[j].ToStringDB());
+                        car.Filter.Type = filtype;
                     }
-                    for (int j = 0; j < car.LogBook.CountTemplates; j++)
-                    {
-                        sw.WriteLine(car.LogBook.Templates[j].ToStringDB());
-                    }
-                    for (int j = 0; j < car.CheckListItem_Count; j++)
-                    {
-                        sw.WriteLine(car.GetCheckListItem(j).ToStringDB());
-                    }
-                    car.Filter.Type = filtype;
                 }
                 sw.Close();
                 return true;
             }
             catch (Exception ex)
             {
+                if (sw != null)
+                    sw.Close();
                 return false;
             }
         }

@@ -672,7 +672,7 @@ namespace AutoManager_core
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }

@@ -76,6 +76,8 @@ namespace AutoManager_core.Tests
             car.AddCost(Session.Cost(D(2025, 1, 31), -30, "Parking", Session.Repeat(Monthly, D(2025, 6, 30))));
             car.AddCost(Session.Cost(D(2025, 1, 29), -5, "Wash", Session.Repeat(Weekly, D(2025, 2, 20))));
             car.AddCost(Session.Cost(D(2023, 6, 15), -300, "Insurance", Session.Repeat(Yearly, D(2025, 12, 31))));
+            car.AddCost(Session.Cost(D(2020, 2, 29), -50, "Vignette", Session.Repeat(Yearly, D(2024, 12, 31))));
+            DateTime[] vignette = { D(2020, 2, 29), D(2021, 2, 28), D(2022, 2, 28), D(2023, 2, 28), D(2024, 2, 29) };
             DateTime[] wash = { D(2025, 1, 29), D(2025, 2, 5), D(2025, 2, 12), D(2025, 2, 19) };
             DateTime[] insurance = { D(2023, 6, 15), D(2024, 6, 15), D(2025, 6, 15) };
             Assert.Equal(new[] { D(2025, 1, 31), D(2025, 3, 31), D(2025, 5, 31) }, Dates(car, "Parking"));
@@ -88,6 +90,7 @@ namespace AutoManager_core.Tests
                 Assert.Equal(new[] { D(2025, 1, 31), D(2025, 5, 31) }, Dates(car, "Parking"));
                 Assert.Equal(wash, Dates(car, "Wash"));
                 Assert.Equal(insurance, Dates(car, "Insurance"));
+                Assert.Equal(vignette, Dates(car, "Vignette"));
                 Session.Restart();
             }
             car = Data.GetCar(0);
@@ -156,6 +159,9 @@ namespace AutoManager_core.Tests
             Appointment tuv = new Appointment(D(2023, 6, 15), "TUV", "", "");
             tuv.SetRepetition(Session.Repeat(Yearly, D(2025, 12, 31)));
             car.AddAppointment(tuv);
+            Appointment vignette = new Appointment(D(2024, 2, 29), "Vignette", "", "");
+            vignette.SetRepetition(Session.Repeat(Yearly, D(2025, 12, 31)));
+            car.AddAppointment(vignette);
             DateTime[] tuvDates = { D(2023, 6, 15), D(2024, 6, 15), D(2025, 6, 15) };
 
             car.DeleteAppointment(car.GetAppointments("").Single(a => a.DateTime == D(2025, 3, 31)).ID, true, false);
@@ -165,6 +171,7 @@ namespace AutoManager_core.Tests
                 car = Data.GetCar(0);
                 Assert.Equal(new[] { D(2025, 1, 31), D(2025, 5, 31) }, AppointmentDates(car, "Wash"));
                 Assert.Equal(tuvDates, AppointmentDates(car, "TUV"));
+                Assert.Equal(new[] { D(2024, 2, 29), D(2025, 2, 28) }, AppointmentDates(car, "Vignette"));
                 Session.Restart();
             }
         }
