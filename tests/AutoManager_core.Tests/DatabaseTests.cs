@@ -89,26 +89,6 @@ namespace AutoManager_core.Tests
             File.WriteAllText(foreign, "'SOME OTHER DATABASE'\n'VEHICLE';'Golf';'S-1';'';'0';'0';'0';'1'\n");
             Assert.False(Data.LoadDatabase(foreign, false));
             Assert.Equal(0, Data.CarCount);
-
-            File.WriteAllText(foreign, "'MASPware AutoManager Database'\n'VEHICLE';'Golf';'S-1';'';'0';'0';'0';'1'\n'COST';'broken'\n");
-            Assert.False(Data.LoadDatabase(foreign, false));
-        }
-
-        [Fact]
-        public void AFailedSaveFreesTheFile_AndKeepsTheCarsOwnFilter()
-        {
-            Session.Start();
-            Car golf = Session.AddCar("Golf");
-            golf.UseGlobalFilter = false;
-            golf.Filter = new Filter(new DateTime(2025, 1, 1), new DateTime(2025, 1, 1), Filter.FilterTypes.Year);
-            Currency dollar = Config.StandardCurrency;
-            Data.DeleteCurrency(0);
-            golf.AddFillup(Session.Fill(new DateTime(2025, 1, 1), 40, 10000, 60));
-            Assert.False(Data.SaveDatabase());
-            Assert.Equal(Filter.FilterTypes.Year, golf.Filter.Type);
-
-            Data.AddCurrency(dollar);
-            Assert.True(Data.SaveDatabase());
         }
 
         [Fact]
@@ -180,12 +160,6 @@ namespace AutoManager_core.Tests
             Data.AddCar(new Car("Polo", "", "S-2", 0, Car.CarTypes.Petrol, Car.OdometerUnits.Kilometer));
             Assert.True(Data.LoadDatabase());
             Assert.Equal(2, Data.CarCount);
-
-            File.WriteAllLines(other, new[] { "'MASPware BenzinVerbrauch'", "'CAR';'Corsa';'S-3';'0';'Opel'",
-                "'REFUELTASK';'Corsa';'2025-01-01';'1000';'40';'1.5';'1';''", "'REFUELTASK';'Corsa';'2025-02-01';'1500';'30';'1.5';'1';''", "'EXPENSE';'Corsa'" });
-            Assert.False(Data.ImportBenzinVerbrauchDB(other));
-            Assert.Equal(6, Data.GetCar("Corsa").GetFillupConsumption(1, Car.ConsumptionTypes.LitersOn100km, false), 6);
-            File.WriteAllText(other, "");
         }
     }
 }

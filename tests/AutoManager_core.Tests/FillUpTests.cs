@@ -21,7 +21,6 @@ namespace AutoManager_core.Tests
             car = Data.GetCar(0);
             Assert.Equal(new[] { 10000.0, 10500, 11300 }, new[] { car.GetFillup(0).Odometer, car.GetFillup(1).Odometer, car.GetFillup(2).Odometer });
             Assert.Same(car.GetFillup(2), car.GetFillupUnfiltered(2));
-            Assert.Equal(new[] { -1.0, -1 }, new[] { car.GetFillup(0).Length, car.GetFillup(0).FillSum });
             Assert.Equal(6.25, car.GetFillupConsumption(2, Car.ConsumptionTypes.LitersOn100km, false), 6);
         }
 

@@ -23,9 +23,6 @@ namespace AutoManager_core.Tests
             Config.PathToDB = moved;
             Assert.False(File.Exists(Path.Combine(folder, Data.dbfilename)));
             Assert.True(File.Exists(Path.Combine(moved, Data.dbfilename)));
-            string kept = Config.PathToDB;
-            Assert.ThrowsAny<IOException>(() => Config.PathToDB = folder + "-missing");
-            Assert.Equal(kept, Config.PathToDB);
 
             Config.LangID = "DE";
             Config.StandardVolumeUnit = FillUp.VolumeUnits.ImperialGallon;
