@@ -275,7 +275,7 @@ namespace AutoManager_core
         public CheckListItem GetCheckListItem(int id)
         {
             if (this.checklistitems.Count > 0 && id >= 0 && id < this.checklistitems.Count)
-                return (CheckListItem)this.checklistitems[id];
+                return this.checklistitems[id];
             return null;
         }
 
@@ -501,7 +501,7 @@ namespace AutoManager_core
         {
                 id = ConvertFillup(id);
             if (fillups.Count > 0 && id >= 0 && id < fillups.Count)
-                return (FillUp)fillups[id];
+                return fillups[id];
             return null;
         }
 
@@ -513,7 +513,7 @@ namespace AutoManager_core
         public FillUp GetFillupUnfiltered(int id)
         {
             if (fillups.Count > 0 && id >= 0 && id < fillups.Count)
-                return (FillUp)fillups[id];
+                return fillups[id];
             return null;
         }
 
@@ -1160,7 +1160,7 @@ namespace AutoManager_core
         public Cost GetCost(int id)
         {
             if (costs.Count > 0 && id >= 0 && id < costs.Count)
-                return (Cost)costs[id];
+                return costs[id];
             return null;
         }
 
@@ -1677,7 +1677,7 @@ namespace AutoManager_core
             if (!unfiltered)
                 id = ConvertAppointment(id);
             if (appointments.Count > 0 && id >= 0 && id < appointments.Count)
-                return (Appointment)appointments[id];
+                return appointments[id];
             return null;
         }
 
@@ -2007,7 +2007,7 @@ namespace AutoManager_core
         public Category GetCategory(int id)
         {
             if (categories.Count > 0 && id >= 0 && id < categories.Count)
-                return (Category)categories[id];
+                return categories[id];
             return null;
         }
 
@@ -2069,7 +2069,7 @@ namespace AutoManager_core
         {
             for (int i = 0; i < categories.Count; i++)
             {
-                if (((Category)categories[i]).Type == type && ((Category)categories[i]).Name.ToUpper().CompareTo(name.ToUpper()) == 0)
+                if (categories[i].Type == type && categories[i].Name.ToUpper().CompareTo(name.ToUpper()) == 0)
                     return true;
             }
             return false;
@@ -2383,7 +2383,7 @@ namespace AutoManager_core
                 if (this.cartype == CarTypes.CNG)
                     result = 2750;
 
-                result = this.OverallAverageConsumption(ConsumptionTypes.LitersOn100km) * result / (double)100;
+                result = this.OverallAverageConsumption(ConsumptionTypes.LitersOn100km) * result / 100;
 
                 if (result < 0)
                     return 0;

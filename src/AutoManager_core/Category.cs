@@ -132,7 +132,7 @@ namespace AutoManager_core
         {
             return  "'CATEGORY';" +
                     "'" + Core.PrepareForSave(this.myname) + "'" +
-                    ";'" + Core.PrepareForSave((double)this.myid) + "'" +
+                    ";'" + Core.PrepareForSave(this.myid) + "'" +
                     ";'" + ((int)this.mycarcat).ToString() + "'" +
                     ";'" + Core.PrepareForSave(this.isglobal) + "'";
         }

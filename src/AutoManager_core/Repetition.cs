@@ -358,7 +358,7 @@ namespace AutoManager_core
                 // Ligne DB
                 return "'REPETITION';'" +
                     Core.PrepareForSave(odometer) + "';'" +
-                    Core.PrepareForSave((double)timespan.Days) + "';'" +
+                    Core.PrepareForSave(timespan.Days) + "';'" +
                     (int)mymode + "';'" +
                     Core.PrepareForSave(datetimemax) + "';'" +
                     Core.PrepareForSave(odometermax) + 
