@@ -1183,15 +1183,15 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsDateCost && FilterUsageCheck(result.DateTime))
-                    temp.Add(result);
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsDateCost && FilterUsageCheck(cost.DateTime))
+                    temp.Add(cost);
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetDateCosts(bool hideExceeded)
@@ -1199,18 +1199,18 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsDateCost && FilterUsageCheck(result.DateTime))
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsDateCost && FilterUsageCheck(cost.DateTime))
                 {
-                    if (hideExceeded && result.DateTime.Date >= DateTime.Today || !hideExceeded)
-                        temp.Add(result);
+                    if (hideExceeded && cost.DateTime.Date >= DateTime.Today || !hideExceeded)
+                        temp.Add(cost);
                 }
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetOdometerCosts()
@@ -1218,15 +1218,15 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsOdometerCost)
-                    temp.Add(result);
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsOdometerCost)
+                    temp.Add(cost);
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetOdometerCosts(bool hideExceeded)
@@ -1234,18 +1234,18 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsOdometerCost)
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsOdometerCost)
                 {
-                    if (hideExceeded && result.Odometer >= this.CurrentOdometer || !hideExceeded)
-                        temp.Add(result);
+                    if (hideExceeded && cost.Odometer >= this.CurrentOdometer || !hideExceeded)
+                        temp.Add(cost);
                 }
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetCosts(string categoryFilter)
@@ -1256,15 +1256,15 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.Category.CompareTo(categoryFilter) == 0)
-                    temp.Add(result);
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.Category.CompareTo(categoryFilter) == 0)
+                    temp.Add(cost);
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetDateCosts(string categoryFilter)
@@ -1275,15 +1275,15 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsDateCost && result.Category.CompareTo(categoryFilter) == 0 && FilterUsageCheck(result.DateTime))
-                    temp.Add(result);
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsDateCost && cost.Category.CompareTo(categoryFilter) == 0 && FilterUsageCheck(cost.DateTime))
+                    temp.Add(cost);
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Cost[] GetOdometerCosts(string categoryFilter)
@@ -1291,15 +1291,15 @@ namespace AutoManager_core
             List<Cost> temp = new List<Cost>();
             for (int i = 0; i < Cost_Count; i++)
             {
-                Cost result = GetCost(i);
-                result.ID = i;
-                if (result.IsOdometerCost && result.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && result.IsOdometerCost)
-                    temp.Add(result);
+                Cost cost = GetCost(i);
+                cost.ID = i;
+                if (cost.IsOdometerCost && cost.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && cost.IsOdometerCost)
+                    temp.Add(cost);
             }
-            Cost[] result2 = new Cost[temp.Count];
+            Cost[] result = new Cost[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public void ReplaceCost(string oldname, string newname)
@@ -1684,9 +1684,9 @@ namespace AutoManager_core
         /// <summary>
         /// Ersetzt einen Termin
         /// </summary>
-        /// <param name="newcost">Neuer Termin</param>
+        /// <param name="newappointment">Neuer Termin</param>
         /// <param name="id">ID des zu ersetzenden Termins</param>
-        public void ReplaceAppointment(Appointment newcost, int id, bool unfiltered)
+        public void ReplaceAppointment(Appointment newappointment, int id, bool unfiltered)
         {
             if (!unfiltered)
                 id = ConvertAppointment(id);
@@ -1698,9 +1698,9 @@ namespace AutoManager_core
                     // delete myself
                     DeleteAppointment(id, true, false);
                     // insert new one as master
-                    newcost.MasterID = -1;
-                    newcost.SetRepetition(new Repetition());
-                    AddAppointment(newcost);
+                    newappointment.MasterID = -1;
+                    newappointment.SetRepetition(new Repetition());
+                    AddAppointment(newappointment);
                 }
                 else
                 {
@@ -1708,7 +1708,7 @@ namespace AutoManager_core
                     appointments.RemoveAt(id);
                     // insert me
                     Appointment_RecalculateMasters();
-                    AddAppointment(newcost);
+                    AddAppointment(newappointment);
                 }
             }
         }
@@ -1724,24 +1724,24 @@ namespace AutoManager_core
                 id = ConvertAppointment(id);
             if (appointments.Count > 0 && id >= 0 && id < appointments.Count)
             {
-                Appointment thecost = GetAppointment(id, true);
-                if (fullentry || thecost.MasterID == -1)
+                Appointment theappointment = GetAppointment(id, true);
+                if (fullentry || theappointment.MasterID == -1)
                 {
-                    if (thecost.MasterID >= 0)
-                        id = thecost.MasterID;
+                    if (theappointment.MasterID >= 0)
+                        id = theappointment.MasterID;
                     // delete me
                     appointments.RemoveAt(id);
                 }
                 else
                 {
                     // delete single entry of master
-                    Appointment mcost = GetAppointment(thecost.MasterID, true);
-                    if (mcost.IsDateAppointment)
-                        mcost.AddRepetitionSkipper(thecost.DateTime);
-                    if (mcost.IsOdometerAppointment)
-                        mcost.AddRepetitionSkipper(thecost.Odometer);
-                    DeleteAppointment(thecost.MasterID, true, true);
-                    AddAppointment(mcost);
+                    Appointment masterappointment = GetAppointment(theappointment.MasterID, true);
+                    if (masterappointment.IsDateAppointment)
+                        masterappointment.AddRepetitionSkipper(theappointment.DateTime);
+                    if (masterappointment.IsOdometerAppointment)
+                        masterappointment.AddRepetitionSkipper(theappointment.Odometer);
+                    DeleteAppointment(theappointment.MasterID, true, true);
+                    AddAppointment(masterappointment);
                 }
                 Appointment_RecalculateMasters();
             }
@@ -1770,10 +1770,10 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = Appointment_FilteredMinID(); i <= Appointment_FilteredMaxID(); i++)
             {
-                Appointment thetemp = appointments[i];
-                thetemp.ID = i;
-                if (thetemp.IsDateAppointment)
-                    temp.Add(thetemp);
+                Appointment appointment = appointments[i];
+                appointment.ID = i;
+                if (appointment.IsDateAppointment)
+                    temp.Add(appointment);
             }
             Appointment[] result = new Appointment[temp.Count];
             for (int i = 0; i < temp.Count; i++)
@@ -1789,15 +1789,15 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = Appointment_FilteredMinID(); i <= Appointment_FilteredMaxID(); i++)
             {
-                Appointment thetemp = appointments[i];
-                thetemp.ID = i;
-                if (thetemp.IsDateAppointment)
+                Appointment appointment = appointments[i];
+                appointment.ID = i;
+                if (appointment.IsDateAppointment)
                 {
                     if (!hideExceeded)
-                        temp.Add(thetemp);
+                        temp.Add(appointment);
                     else
-                        if (thetemp.DateTime.Date >= DateTime.Today)
-                        temp.Add(thetemp);
+                        if (appointment.DateTime.Date >= DateTime.Today)
+                        temp.Add(appointment);
                 }
             }
             Appointment[] result = new Appointment[temp.Count];
@@ -1814,10 +1814,10 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = 0; i < this.Appointment_CountUF; i++)
             {
-                Appointment thetemp = GetAppointment(i, true);
-                thetemp.ID = i;
-                if (thetemp.IsOdometerAppointment)
-                    temp.Add(thetemp);
+                Appointment appointment = GetAppointment(i, true);
+                appointment.ID = i;
+                if (appointment.IsOdometerAppointment)
+                    temp.Add(appointment);
             }
             Appointment[] result = new Appointment[temp.Count];
             for (int i = 0; i < temp.Count; i++)
@@ -1833,15 +1833,15 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = 0; i < this.Appointment_CountUF; i++)
             {
-                Appointment thetemp = GetAppointment(i, true);
-                thetemp.ID = i;
-                if (thetemp.IsOdometerAppointment)
+                Appointment appointment = GetAppointment(i, true);
+                appointment.ID = i;
+                if (appointment.IsOdometerAppointment)
                 {
                     if (!hideExceeded)
-                        temp.Add(thetemp);
+                        temp.Add(appointment);
                     else
-                        if (thetemp.Odometer >= this.CurrentOdometer)
-                        temp.Add(thetemp);
+                        if (appointment.Odometer >= this.CurrentOdometer)
+                        temp.Add(appointment);
                 }
             }
             Appointment[] result = new Appointment[temp.Count];
@@ -1855,15 +1855,15 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = 0; i < this.Appointment_CountUF; i++)
             {
-                Appointment result = GetAppointment(i, true);
-                result.ID = i;
-                if (result.Category.CompareTo(categoryFilter) == 0)
-                    temp.Add(result);
+                Appointment appointment = GetAppointment(i, true);
+                appointment.ID = i;
+                if (appointment.Category.CompareTo(categoryFilter) == 0)
+                    temp.Add(appointment);
             }
-            Appointment[] result2 = new Appointment[temp.Count];
+            Appointment[] result = new Appointment[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Appointment[] GetDateAppointments(string categoryFilter)
@@ -1871,15 +1871,15 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = Appointment_FilteredMinID(); i <= Appointment_FilteredMaxID(); i++)
             {
-                Appointment result = appointments[i];
-                result.ID = i;
-                if (result.IsDateAppointment && result.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && result.IsDateAppointment)
-                    temp.Add(result);
+                Appointment appointment = appointments[i];
+                appointment.ID = i;
+                if (appointment.IsDateAppointment && appointment.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && appointment.IsDateAppointment)
+                    temp.Add(appointment);
             }
-            Appointment[] result2 = new Appointment[temp.Count];
+            Appointment[] result = new Appointment[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         public Appointment[] GetOdometerAppointments(string categoryFilter)
@@ -1887,15 +1887,15 @@ namespace AutoManager_core
             List<Appointment> temp = new List<Appointment>();
             for (int i = 0; i < this.Appointment_CountUF; i++)
             {
-                Appointment result = GetAppointment(i, true);
-                result.ID = i;
-                if (result.IsOdometerAppointment && result.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && result.IsOdometerAppointment)
-                    temp.Add(result);
+                Appointment appointment = GetAppointment(i, true);
+                appointment.ID = i;
+                if (appointment.IsOdometerAppointment && appointment.Category.CompareTo(categoryFilter) == 0 || categoryFilter.Trim().Length == 0 && appointment.IsOdometerAppointment)
+                    temp.Add(appointment);
             }
-            Appointment[] result2 = new Appointment[temp.Count];
+            Appointment[] result = new Appointment[temp.Count];
             for (int i = 0; i < temp.Count; i++)
-                result2[i] = temp[i];
-            return result2;
+                result[i] = temp[i];
+            return result;
         }
 
         /// <summary>
@@ -2203,8 +2203,8 @@ namespace AutoManager_core
             string[] teil = str.Split(trenner.ToCharArray());
             string fname, sign, desc;
             double km;
-            CarTypes curtype;
-            OdometerUnits curounit;
+            CarTypes cartype;
+            OdometerUnits odotype;
             bool usegfilter;
             try
             {
@@ -2214,10 +2214,10 @@ namespace AutoManager_core
                     sign = Core.PrepareStringFromLoad(teil[2].Trim("'".ToCharArray()));
                     desc = Core.PrepareStringFromLoad(teil[3].Trim("'".ToCharArray()));
                     km = Core.PrepareDoubleFromLoad(teil[4].Trim("'".ToCharArray()));
-                    curtype = (CarTypes)Core.PrepareIntegerFromLoad(teil[5].Trim("'".ToCharArray()));
-                    curounit = (OdometerUnits)Core.PrepareIntegerFromLoad(teil[6].Trim("'".ToCharArray()));
+                    cartype = (CarTypes)Core.PrepareIntegerFromLoad(teil[5].Trim("'".ToCharArray()));
+                    odotype = (OdometerUnits)Core.PrepareIntegerFromLoad(teil[6].Trim("'".ToCharArray()));
                     usegfilter = Core.PrepareBoolFromLoad(teil[7].Trim("'".ToCharArray()));
-                    return new Car(fname, desc, sign, km, curtype, curounit, usegfilter);
+                    return new Car(fname, desc, sign, km, cartype, odotype, usegfilter);
                 }
                 else
                     throw new FormatException();

@@ -311,10 +311,10 @@ namespace AutoManager_core
             {
                 if (cfm != null)
                 {
-                    int carcount = Config.cfm.Get("activecarid", -1).ValueAsInteger;
-                    if ((Data.CarCount > 0) && (carcount >= 0) && (carcount < Data.CarCount))
+                    int carid = Config.cfm.Get("activecarid", -1).ValueAsInteger;
+                    if ((Data.CarCount > 0) && (carid >= 0) && (carid < Data.CarCount))
                     {
-                        return carcount;
+                        return carid;
                     }
                     else
                     {
