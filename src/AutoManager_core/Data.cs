@@ -84,18 +84,13 @@ namespace AutoManager_core
                 String costtype;
                 String description;
                 Cost cost;
-                Car c;
                 String cartype;
                 DateTime date;
                 String message;
                 Appointment ap;
                 Car car;
 
-                String car_name;
                 Double app_km;
-                String app_message;
-                Appointment app;
-                Car car_;
 
                 do
                 {
@@ -142,32 +137,32 @@ namespace AutoManager_core
                             description = Core.PrepareStringFromLoad(parts[6].Trim('\''));
                             cost = new Cost(new Money(amount * -1, Config.StandardCurrency), dt, description, "", costtype);
                             AddCategory(new Category(costtype, Category.CategoryTypes.Costs, 0, true));
-                            c = GetCar(name);
-                            if (c != null)
+                            car = GetCar(name);
+                            if (car != null)
                             {
-                                c.AddCost(cost);
+                                car.AddCost(cost);
                             }
                             break;
                         case "APPOINTMENT":
-                            car_name = Core.PrepareStringFromLoad(parts[1].Trim('\''));
+                            carname = Core.PrepareStringFromLoad(parts[1].Trim('\''));
                             date = DateTime.Parse(Core.PrepareStringFromLoad(parts[2].Trim('\'')));
                             message = Core.PrepareStringFromLoad(parts[3].Trim('\''));
                             ap = new Appointment(date, message, "", "");
-                            car = GetCar(car_name);
+                            car = GetCar(carname);
                             if (car != null)
                             {
                                 car.AddAppointment(ap);
                             }
                             break;
                         case "APPOINTMENTODO":
-                            car_name = Core.PrepareStringFromLoad(parts[1].Trim('\''));
+                            carname = Core.PrepareStringFromLoad(parts[1].Trim('\''));
                             app_km = Core.PrepareDoubleFromLoad(parts[2].Trim('\''));
-                            app_message = Core.PrepareStringFromLoad(parts[3].Trim('\''));
-                            app = new Appointment(app_km, app_message, "", "");
-                            car_ = GetCar(car_name);
-                            if (car_ != null)
+                            message = Core.PrepareStringFromLoad(parts[3].Trim('\''));
+                            ap = new Appointment(app_km, message, "", "");
+                            car = GetCar(carname);
+                            if (car != null)
                             {
-                                car_.AddAppointment(app);
+                                car.AddAppointment(ap);
                             }
                             break;
                     }

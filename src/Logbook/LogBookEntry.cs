@@ -226,7 +226,6 @@ namespace AutoManager_core
             DateTime laststatechange;
             Type mytype;
             LogBookEntry lbe;
-            LogBookEntry temp2;
 
             try
             {
@@ -250,30 +249,28 @@ namespace AutoManager_core
                     laststatechange = Core.PrepareDateTimeFromLoad(temp[16].Trim(new char[] { '\'' }));
                     mytype = (Type)Core.PrepareIntegerFromLoad(temp[17].Trim(new char[] { '\'' }));
 
-                    temp2 = new LogBookEntry(zweck, category, notes);
-                    temp2.start_name = start_name;
-                    temp2.start_odometer = start_odometer;
-                    temp2.start_ort = start_ort;
-                    temp2.start_strasse = start_strasse;
-                    temp2.start_user = start_user;
-                    temp2.start_datetime = start_datetime;
+                    lbe = new LogBookEntry(zweck, category, notes);
+                    lbe.start_name = start_name;
+                    lbe.start_odometer = start_odometer;
+                    lbe.start_ort = start_ort;
+                    lbe.start_strasse = start_strasse;
+                    lbe.start_user = start_user;
+                    lbe.start_datetime = start_datetime;
 
-                    temp2.end_datetime = end_datetime;
-                    temp2.end_name = end_name;
-                    temp2.end_odometer = end_odometer;
-                    temp2.end_ort = end_ort;
-                    temp2.end_strasse = end_strasse;
+                    lbe.end_datetime = end_datetime;
+                    lbe.end_name = end_name;
+                    lbe.end_odometer = end_odometer;
+                    lbe.end_ort = end_ort;
+                    lbe.end_strasse = end_strasse;
 
-                    temp2.laststatechange = laststatechange;
-                    temp2.mystate = mystate;
-                    temp2.mytype = mytype;
+                    lbe.laststatechange = laststatechange;
+                    lbe.mystate = mystate;
+                    lbe.mytype = mytype;
 
                     if (temp[0].Trim(new char[] { '\'' }).CompareTo("LOGBOOKTEMPLATE") == 0)
                     {
-                        temp2.IsTemplate = true;
+                        lbe.IsTemplate = true;
                     }
-
-                    lbe = temp2;
                 }
                 else
                 {
