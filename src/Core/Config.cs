@@ -119,7 +119,7 @@ namespace AutoManager_core
             {
                 if (cfm != null)
                 {
-                    return (FillUp.VolumeUnits)Config.cfm.Get("stdvolunit", 0).ValueAsInteger;
+                    return (FillUp.VolumeUnits)Config.cfm.Get("stdvolunit", (int)FillUp.VolumeUnits.Litre).ValueAsInteger;
                 }
                 else
                 {
