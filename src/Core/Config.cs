@@ -661,19 +661,12 @@ namespace AutoManager_core
                 }
 
                 //  move database file
-                try
+                if (File.Exists(Config.PathToDB + Data.dbfilename))
                 {
-                    if (File.Exists(Config.PathToDB + Data.dbfilename))
-                    {
-                        File.Move(Config.PathToDB + Data.dbfilename, value + Data.dbfilename);
-                    }
+                    File.Move(Config.PathToDB + Data.dbfilename, value + Data.dbfilename);
+                }
 
-                    Config.cfm.Add(new MASPware.ConfigItem("pathtodb", value));
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                Config.cfm.Add(new MASPware.ConfigItem("pathtodb", value));
             }
         }
 
